@@ -1,0 +1,9 @@
+namespace BraviLin
+{
+    /// <summary>
+    /// No members; execution starts through CLS_Execute.ExecuteOption.
+    /// </summary>
+    public class Program
+    {
+    }
+}
