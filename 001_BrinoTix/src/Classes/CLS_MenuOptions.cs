@@ -1,7 +1,7 @@
 using NASA.CONSOFT.CoreFoundation;
 using NASA.CONSOFT.WinForms.Common;
 using NASA.PROCNASA.DataAccess;
-using NASA.PROCNASA.GLOBAL;
+using static NASA.PROCNASA.GLOBAL;
 using System;
 using System.Collections.Generic;
 using System.IO.Pipes;

@@ -3,13 +3,14 @@ using System.Data;
 using System.IO;
 using System.Windows.Forms;
 using BraviLin.DataLayer;
+using NASA.CONSOFT.CoreFoundation;
 using NASA.CONSOFT.CoreFoundation.CHK_NET.EntityObjects;
 using NASA.CONSOFT.CoreFoundation.Chk_Net.BusinessLayer;
 using NASA.CONSOFT.CoreFoundation.ConsoftLicenseService;
 using NASA.CONSOFT.CoreFoundation.eBook.EntityObjects.DefaultBooks;
 using NASA.PROCNASA.BackgroundTask;
 using NASA.PROCNASA.BusinessLayer;
-using NASA.PROCNASA.GLOBAL;
+using static NASA.PROCNASA.GLOBAL;
 
 namespace BraviLin.BusinessLayer
 {
@@ -445,6 +446,11 @@ namespace BraviLin.BusinessLayer
                                                         dtXmlCanceled.Rows.Add(nRow);
                                                     }
                                                 }
+                                            }
+                                            // The left join gives one empty document when the complement pays none: it is listed once.
+                                            else if (++rowCont == 1)
+                                            {
+                                                dtXmlCanceled.Rows.Add(nRow);
                                             }
                                         }
                                     }

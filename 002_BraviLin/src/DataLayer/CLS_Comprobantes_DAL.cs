@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Data;
 
 using NASA.CONSOFT.CoreFoundation.eBOOK.DataLayer;
-using NASA.CONSOFT.CoreFoundation.eSTUDER.DataLayer;
 using System.Collections.Generic;
 using System.Text;
 
