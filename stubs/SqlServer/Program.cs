@@ -67,7 +67,6 @@ public static class Program
         (new Regex(@"DATEADD\s*\(\s*DD\s*,\s*0\s*,\s*DATEDIFF\s*\(\s*DD\s*,\s*0\s*,\s*([^()]+?)\s*\)\s*\)", RegexOptions.IgnoreCase), "date($1)"),
         (new Regex(@"\bCAST\s*\(\s*([^()]+?)\s+AS\s+date\s*\)", RegexOptions.IgnoreCase), "date($1)"),
         (new Regex(@"'(\d{4})/(\d{2})/(\d{2})'"), "'$1-$2-$3'"),
-        (new Regex(@"\bAS\s+'([^']*)'", RegexOptions.IgnoreCase), "AS \"$1\""),
         (new Regex(@"\(\s*MAX\s*\)", RegexOptions.IgnoreCase), ""),
     };
 
