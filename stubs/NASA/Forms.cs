@@ -1,5 +1,5 @@
-// Stand-in for the maker's NASA.CONSOFT.WinForms base forms and menu options, and for the
-// AuditaNET.Forms product's form xANR110014, on the DevExpress stand-in.
+// Stand-in for the maker's NASA.CONSOFT.WinForms base forms and menu options, on the DevExpress
+// stand-in.
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DevExpress.Utils;
@@ -56,16 +56,5 @@ namespace NASA.CONSOFT.WinForms.Common
         public List<string> ParameterList => m_ParameterList;
 
         public abstract void PerformOption();
-    }
-}
-
-namespace AuditaNET.Forms
-{
-    public class xANR110014 : Form
-    {
-        public xANR110014()
-        {
-            Text = "xANR110014";
-        }
     }
 }
