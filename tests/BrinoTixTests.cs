@@ -66,15 +66,27 @@ namespace Tests
         }
 
         [Fact]
-        public void Fuaa_SavesTheCompaniesThatTheBusinessLayerReads()
+        public void Fuaa_SavesTheCompanyTypedIntoTheGridsNewRow_AndNoEmptyRow()
         {
+            string configFile = Path.Combine(standIn.Folder, CLS_Comprobantes_BAL.FileConfigTeltanor);
+            File.Delete(configFile);
             using (var form = new xFUC100010())
             {
-                var table = (DataTable)Field<DataGridView>(form, "EmpresasDataGridView").DataSource;
-                Assert.Equal(StandIn.Rfc, table.Rows[0]["RFC"]);
-                table.Rows[0]["RutaFacturas"] = "Facturas";
+                form.Show();
+                var grid = Field<DataGridView>(form, "EmpresasDataGridView");
+                grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[0];
+                foreach (string text in new[] { StandIn.Rfc, "1", "Facturas", "Facturas" })
+                {
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = text;
+                    if (grid.CurrentCell.ColumnIndex + 1 < grid.ColumnCount)
+                        grid.CurrentCell = grid.CurrentRow.Cells[grid.CurrentCell.ColumnIndex + 1];
+                }
                 Field<BarButtonItem>(form, "SaveBarButtonItem").PerformClick();
             }
+            var saved = new DataSet();
+            saved.ReadXml(configFile);
+            Assert.Equal(new object[] { StandIn.Rfc, "1", "Facturas", "Facturas" }, saved.Tables["ImportacionBrinoTix"].Rows.Cast<DataRow>().Single().ItemArray);
             standIn.Sat(1, StandIn.Uuid(1), "<ingreso/>", false, "ingreso", "Clientes", Today, null);
 
             new CLS_Comprobantes_BAL().ProcessDistintXml(Today, Today);

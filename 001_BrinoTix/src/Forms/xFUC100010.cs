@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using BraviLin.BusinessLayer;
 using DevExpress.XtraBars;
@@ -48,7 +49,15 @@ namespace BrinoTix.Forms
         private void SaveBarButtonItem_ItemClick(object sender, ItemClickEventArgs e)
         {
             EmpresasDataGridView.EndEdit();
-            Empresas.WriteXml(ConfigFile);
+            // What the grid shows, the row being added too; a row without data would stop the options that read the file.
+            DataSet saved = Empresas.Clone();
+            foreach (DataGridViewRow row in EmpresasDataGridView.Rows)
+            {
+                object[] values = row.Cells.Cast<DataGridViewCell>().Select(cell => cell.Value).ToArray();
+                if (!row.IsNewRow && values.Any(value => !string.IsNullOrWhiteSpace(value as string)))
+                    saved.Tables["ImportacionBrinoTix"].Rows.Add(values);
+            }
+            saved.WriteXml(ConfigFile);
             SetProgramMessage("Configuración guardada");
         }
 
