@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using BraviLin;
+using BraviLin.BusinessLayer;
 using NASA.PROCNASA.BusinessLayer;
 using Xunit;
 
@@ -40,6 +41,7 @@ namespace Tests
         {
             standIn.Sat(1, StandIn.Uuid(1), "<egreso/>", false, "egreso", "Proveedores", Today.AddDays(-3), null);
             standIn.Sat(2, StandIn.Uuid(2), "<antes/>", false, "egreso", "Proveedores", Today.AddDays(-30), null);
+            NASA.PROCNASA.GLOBAL.CONFIG = null; // the first run in the scheduler's process
 
             CLS_ServerZeroClient.Response response = Execute("admin secreto FUAD 0 " + Today.AddDays(-7).ToString("yyyy-MM-dd"));
 
@@ -48,6 +50,20 @@ namespace Tests
             string folder = standIn.Company("Comprobantes_Faltantes_ERP", "Proveedores", "egreso");
             Assert.Equal("<egreso/>", File.ReadAllText(Path.Combine(folder, StandIn.Uuid(1) + ".xml")));
             Assert.False(File.Exists(Path.Combine(folder, StandIn.Uuid(2) + ".xml")));
+        }
+
+        [Fact]
+        public void Fuad_WithNoCompaniesFile_FailsAndLeavesTheFileFreeForTheNextRun()
+        {
+            string configFile = Path.Combine(standIn.Folder, CLS_Comprobantes_BAL.FileConfigTeltanor);
+            string companies = File.ReadAllText(configFile);
+            File.Delete(configFile);
+
+            Assert.Equal("PerformDownloadPDFandXML: GetEmpresas(): Root element is missing.", Execute("admin secreto FUAD 1 1").Description);
+            File.WriteAllText(configFile, companies);
+
+            CLS_ServerZeroClient.Response response = Execute("admin secreto FUAD 1 1");
+            Assert.True(response.OK, response.Description);
         }
 
         [Theory]

@@ -26,16 +26,19 @@ namespace Tests
             standIn.Reset();
         }
 
-        [Fact]
-        public void UnattendedStart_WithNoDatabase_WritesTheEventLogAndExits()
+        [Theory]
+        [InlineData(true, "No fue posible conectarse con los datos de conexion: Proyecto 1[ANCJ]")]
+        [InlineData(false, "Nasa.xml")]
+        public void UnattendedStart_WithNoDatabaseOrNoSettings_WritesTheEventLogAndExits(bool settings, string message)
         {
-            string folder = Directory.CreateDirectory(Path.Combine(standIn.Folder, "sin-servidor")).FullName;
-            File.WriteAllText(Path.Combine(folder, "Nasa.xml"), File.ReadAllText(Path.Combine(standIn.Folder, "Nasa.xml")).Replace("," + standIn.Port + ";", ",1;"));
+            string folder = Directory.CreateDirectory(Path.Combine(standIn.Folder, "sin-servidor-" + settings)).FullName;
+            if (settings)
+                File.WriteAllText(Path.Combine(folder, "Nasa.xml"), File.ReadAllText(Path.Combine(standIn.Folder, "Nasa.xml")).Replace("," + standIn.Port + ";", ",1;"));
 
             Assert.Equal(0, standIn.RunBrinoTix("admin secreto ANCJ", folder));
 
             Assert.Contains(Directory.GetFiles(Path.Combine(folder, "eventlog"), "*", SearchOption.AllDirectories).Select(File.ReadAllText),
-                entry => entry.Contains("No fue posible conectarse con los datos de conexion: Proyecto 1[ANCJ]"));
+                entry => entry.Contains(message));
         }
 
         [Fact]

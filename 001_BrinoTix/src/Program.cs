@@ -75,8 +75,11 @@ namespace BrinoTix {
 
 
             } catch (Exception ex) {
-                // Any exception is only shown, and Main still goes on to open the main form.
-                MessageBox.Show(string.Format("{0} ::: {1}", ex.TargetSite.Name, ex.Message));
+                // Any exception is reported as a connection failure is, the event log for an
+                // unattended code, and the process exits before the main form opens.
+                if (!EsUnaOpcionDesatentida(Environment.GetCommandLineArgs())) MessageBox.Show(string.Format("{0} ::: {1}", ex.TargetSite.Name, ex.Message));
+                else NASA.PROCNASA.BusinessLayer.CLS_EventLog.WriteToEventLog(string.Format("{0} ::: {1}", ex.TargetSite.Name, ex.Message), "AuditaNet", System.Diagnostics.EventLogEntryType.Error, "Application");
+                System.Environment.Exit(0);
             }
         }
 

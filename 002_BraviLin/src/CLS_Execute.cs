@@ -43,9 +43,10 @@ namespace BraviLin
             try
             {
                 PathCorp = Path;
-                // The CONFIG object is rebuilt from the configuration at Path whenever it already
-                // exists, which discards project settings left by an earlier run.
-                if (NASA.PROCNASA.GLOBAL.CONFIG != null || string.IsNullOrEmpty(NASA.PROCNASA.GLOBAL.CONFIG.SystemConnectionString))
+                // The CONFIG object is built from the configuration at Path when there is none yet,
+                // and rebuilt whenever it already exists, which discards project settings left by
+                // an earlier run.
+                if (NASA.PROCNASA.GLOBAL.CONFIG != null || string.IsNullOrEmpty(NASA.PROCNASA.GLOBAL.CONFIG?.SystemConnectionString))
                 {
                     NASA.PROCNASA.GLOBAL.CONFIG = new CLS_Config99("Nasa", Path);
                     NASA.PROCNASA.GLOBAL.CONFIG.Read();

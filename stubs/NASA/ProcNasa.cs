@@ -16,8 +16,8 @@ namespace NASA.PROCNASA
     {
         public static string SateliteProductName { get; set; }
         public static string SateliteProductVersion { get; set; }
-        /// <summary>Starts as settings not read yet, so its connection strings are null.</summary>
-        public static CLS_Config99 CONFIG { get; set; } = new CLS_Config99("Nasa", Environment.CurrentDirectory);
+        /// <summary>Null until the program creates it from its settings.</summary>
+        public static CLS_Config99 CONFIG { get; set; }
         public static CLS_USUARIO gUsuario { get; set; }
 
         /// <summary>Sets each property of target named by a child element of settings to that element's value.</summary>

@@ -111,6 +111,7 @@ namespace BraviLin.BusinessLayer
                 if (!File.Exists(configFile))
                 {
                     StreamWriter sw = new StreamWriter(configFile);
+                    sw.Close();
                 }
 
 
@@ -313,10 +314,10 @@ namespace BraviLin.BusinessLayer
 
                                 #region AgregarHeaders en Archivo Historico y nuevo Archivo
 
-                                StreamWriter swUuids =
+                                using StreamWriter swUuids =
                                     new StreamWriter(mRutaCaceladosFacturas + @"/ListaUUIDImportados_" +
                                                      fecha.ToString("yyyyMMdd") + ".txt");
-                                StreamWriter swUuidsRelacionados =
+                                using StreamWriter swUuidsRelacionados =
                                     new StreamWriter(Path.Combine(mRutaCaceladosFacturas +
                                                                   @"/ListaUUIDRelacionados_" +
                                                                   fecha.ToString("yyyyMMdd") + ".txt"));
@@ -343,14 +344,14 @@ namespace BraviLin.BusinessLayer
                                     addHeadersRelacionados = true;
                                 }
 
-                                StreamWriter swUuidsResumen =
+                                using StreamWriter swUuidsResumen =
                                     File.AppendText(comprobantesPath + @"/ListaUUIDImportados_Historico" + ".txt");
                                 if (addHeaders)
                                 {
                                     swUuidsResumen.WriteLine(uuidsHeaders);
                                 }
 
-                                StreamWriter swUuidsRelacionadosResumen =
+                                using StreamWriter swUuidsRelacionadosResumen =
                                     File.AppendText(comprobantesPath + @"/ListaUUIDRelacionados_Historico" +
                                                     ".txt");
                                 if (addHeadersRelacionados)
