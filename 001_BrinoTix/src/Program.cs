@@ -40,7 +40,7 @@ namespace BrinoTix {
                 string[] commandLineArgs = Environment.GetCommandLineArgs();
                 // This only decides how a connection failure is reported: the event log instead of
                 // a message box, so no dialog waits for a user.
-                bool si_ATENDIDO = EsUnaOpcionDesatentida(commandLineArgs);
+                bool si_DESATENDIDO = EsUnaOpcionDesatentida(commandLineArgs);
                 if (NASA.PROCNASA.DataAccess.SqlHelper.VerifyDatabaseConnection(NASA.PROCNASA.GLOBAL.CONFIG.SystemConnectionString)) {
                     // With two or fewer arguments nobody is signed in here and the main form
                     // opens.
@@ -64,9 +64,9 @@ namespace BrinoTix {
                     }
                 }
                 else {
-                    // commandLineArgs[3] exists on the event-log branch because si_ATENDIDO is
+                    // commandLineArgs[3] exists on the event-log branch because si_DESATENDIDO is
                     // true only with more than three arguments.
-                    if (!si_ATENDIDO) MessageBox.Show(string.Format("No fue posible conectarse con los datos de conexion: {0}", NASA.PROCNASA.GLOBAL.CONFIG.ProjectName));
+                    if (!si_DESATENDIDO) MessageBox.Show(string.Format("No fue posible conectarse con los datos de conexion: {0}", NASA.PROCNASA.GLOBAL.CONFIG.ProjectName));
                     else NASA.PROCNASA.BusinessLayer.CLS_EventLog.WriteToEventLog(string.Format("No fue posible conectarse con los datos de conexion: {0}[{1}]", NASA.PROCNASA.GLOBAL.CONFIG.ProjectName, commandLineArgs[3]),
                             "AuditaNet", System.Diagnostics.EventLogEntryType.Error, "Application");
                     System.Environment.Exit(0);

@@ -141,10 +141,10 @@ namespace BrinoTix.Forms {
                 // The year-month-day stamp makes every export on the same day use the same file
                 // name.
                 string hoy = DateTime.Now.ToString("yyyyMMdd");
-                string _RutaImportBase = System.IO.Path.Combine(ofd.SelectedPath, "Complementos con cambio de estatus_" + hoy + ".xlsx");
+                string _RutaExportacion = System.IO.Path.Combine(ofd.SelectedPath, "Complementos con cambio de estatus_" + hoy + ".xlsx");
 
                 if (!string.IsNullOrEmpty(ofd.SelectedPath))
-                    XmlCanceledgridControl.ExportToXlsx(_RutaImportBase);
+                    XmlCanceledgridControl.ExportToXlsx(_RutaExportacion);
                 else
                     MessageBox.Show("Carpeta NO Válida", "Información", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
