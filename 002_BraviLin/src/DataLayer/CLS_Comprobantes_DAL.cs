@@ -12,8 +12,8 @@ namespace BraviLin.DataLayer
     //Clase de conexiones
     class CLS_Comprobantes_DAL
     {
-        private string BookName2 = "ComplementosPagosPagoSAT";
-        private string BookName3 = "ComplementosPagosDoctoRelacionadoSAT";
+        private string BookNameComPagosPago = "ComplementosPagosPagoSAT";
+        private string BookNameComPagosDoc = "ComplementosPagosDoctoRelacionadoSAT";
 
         public CLS_MAESTRA MaestraDAL;
 
@@ -48,8 +48,8 @@ namespace BraviLin.DataLayer
 
                     this.MaestraDAL = new CLS_MAESTRA();
                     this.HeaderGMaestra = MaestraDAL.GetHeaderTableName(CLS_Comprobantes_DAL.BookName);
-                    this.HeaderComPagosPago = MaestraDAL.GetHeaderTableName(BookName2);
-                    this.HeaderComPagosDoc = MaestraDAL.GetHeaderTableName(BookName3);
+                    this.HeaderComPagosPago = MaestraDAL.GetHeaderTableName(BookNameComPagosPago);
+                    this.HeaderComPagosDoc = MaestraDAL.GetHeaderTableName(BookNameComPagosDoc);
                 }
                 
             }
@@ -68,8 +68,7 @@ namespace BraviLin.DataLayer
             try
             {
                 
-                var db = "gmaestra";
-                var headerMaestra = MaestraDAL.GetHeaderTableName(db);
+                var headerMaestra = MaestraDAL.GetHeaderTableName("gmaestra");
                 StringBuilder cmdqry = new StringBuilder();
                 // The query runs inside EXEC('...'), so each literal quote is doubled; any edit to
                 // this text has to keep that doubling.
@@ -92,17 +91,14 @@ namespace BraviLin.DataLayer
         {
             try
             {
-                string db1 = "ComplementosPagosPagoSAT";
-                string db2 = "ComplementosPagosDoctoRelacionadoSAT";
-
-                var headerPagosSAT = MaestraDAL.GetHeaderTableName(db1);
-                var headerPagosSAT2 = MaestraDAL.GetHeaderTableName(db2);
+                var headerPagosSAT = MaestraDAL.GetHeaderTableName(BookNameComPagosPago);
+                var headerDoctosSAT = MaestraDAL.GetHeaderTableName(BookNameComPagosDoc);
                 
 
                 StringBuilder cmdqry = new StringBuilder();
                 cmdqry.AppendLine("select pd.IdDocumentoSAT from gMaestraSAT m ");
                 cmdqry.AppendLine("left join " + headerPagosSAT + " p on  p.OperacionIdSAT  = m.NUM_DOC");
-                cmdqry.AppendLine("left join " + headerPagosSAT2 + " pd on  pd.OperacionIdSAT = p.NUM_DOC");
+                cmdqry.AppendLine("left join " + headerDoctosSAT + " pd on  pd.OperacionIdSAT = p.NUM_DOC");
                 cmdqry.AppendLine("where m.NUM_DOC = @NumDoc");
                 
                 return ExecuteParameterizedDatatable(cmdqry.ToString(), new SqlParameter("@NumDoc", (object)Num_doc ?? DBNull.Value));
