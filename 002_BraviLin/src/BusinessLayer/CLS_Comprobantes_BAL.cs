@@ -94,7 +94,6 @@ namespace BraviLin.BusinessLayer
         /// </summary>
         private DataTable GetEmpresas()
         {
-            DataTable dt = new DataTable();
             DataSet xmlFile;
             String configFile = string.Empty;
 
@@ -296,11 +295,7 @@ namespace BraviLin.BusinessLayer
                                 Directory.CreateDirectory(mRutaCaceladosFacturas);
                             }
 
-                            dtComp = new DataTable();
-
                             DateTime fecha = DateTime.Now;
-                            DateTime XMLdate = Convert.ToDateTime(fecha);
-                            string XMLdateStr = XMLdate.ToString("yy-MM-dd");
 
                             this.GetHeadersTables();
                             dtComp = this.GetCanceledInvoices(fecha);
@@ -318,9 +313,9 @@ namespace BraviLin.BusinessLayer
                                     new StreamWriter(mRutaCaceladosFacturas + @"/ListaUUIDImportados_" +
                                                      fecha.ToString("yyyyMMdd") + ".txt");
                                 using StreamWriter swUuidsRelacionados =
-                                    new StreamWriter(Path.Combine(mRutaCaceladosFacturas +
-                                                                  @"/ListaUUIDRelacionados_" +
-                                                                  fecha.ToString("yyyyMMdd") + ".txt"));
+                                    new StreamWriter(mRutaCaceladosFacturas +
+                                                     @"/ListaUUIDRelacionados_" +
+                                                     fecha.ToString("yyyyMMdd") + ".txt");
 
                                 string comprobantesPath = node["RutaFolder"].ToString() + @"/" +
                                                           companiaInfo.Rfc + @"/Complementos_Pago";
@@ -373,10 +368,9 @@ namespace BraviLin.BusinessLayer
                                                                      dtComp.Rows.Count)
                                         });
                                     }
-                                    string status = string.Empty;
-                                    status = $"{row["UUID"].ToString()}|{row["ESTATUS"]}";
+                                    string status = $"{row["UUID"]}|{row["ESTATUS"]}";
                                     string file = row["UUID"].ToString() + ".xml";
-                                    string ruta = Path.Combine(mRutaCaceladosFacturas + @"/" + file);
+                                    string ruta = mRutaCaceladosFacturas + @"/" + file;
                                     if (!string.IsNullOrEmpty(row["XML"].ToString()))
                                     {
                                         StreamWriter sw = new StreamWriter(ruta);
@@ -535,7 +529,7 @@ namespace BraviLin.BusinessLayer
                         if (companiaInfo.Rfc == node["RFC"].ToString())
                         {
                             RFC = node["RFC"].ToString();
-                            DataTable dtXml = new DataTable(node["RFC"] as string);
+                            DataTable dtXml;
 
                             CreateFileDirectory(node["RutaFacturas"].ToString(), companiaInfo.Rfc);
 
@@ -567,7 +561,7 @@ namespace BraviLin.BusinessLayer
                                         DataRow rowXmlComp = dtXmlComp.Rows[0];
                                         if (!string.IsNullOrEmpty(rowXmlComp["xmlSAT"].ToString()))
                                         {
-                                            string file = String.Format(rowXmlComp["UUIDSAT"].ToString() + ".xml");
+                                            string file = rowXmlComp["UUIDSAT"].ToString() + ".xml";
                                             string ruta = string.Empty;
                                             switch (rowXmlComp["ORIGEN"] as string)
                                             {
@@ -620,16 +614,16 @@ namespace BraviLin.BusinessLayer
 
                                             if (!string.IsNullOrEmpty(ruta))
                                             {
-                                                StreamWriter sw = new StreamWriter(Path.Combine(ruta + @"/" + file));
+                                                StreamWriter sw = new StreamWriter(ruta + @"/" + file);
                                                 sw.Write(rowXmlComp["xmlSAT"].ToString());
                                                 sw.Close();
-                                                string yyyy = DateTime.Now.ToString("yyyyMMdd");
-                                                string path = ruta + @"/" + "ComprobantesImportados" + yyyy + ".txt";
+                                                string dia = DateTime.Now.ToString("yyyyMMdd");
+                                                string path = ruta + @"/" + "ComprobantesImportados" + dia + ".txt";
                                                 string uuidStatus = rowXmlComp["UUIDSAT"].ToString() + "|" +
                                                         row["ESTATUS"].ToString();
-                                                StreamWriter txttUuid = File.AppendText(path);
-                                                txttUuid.WriteLine(uuidStatus);
-                                                txttUuid.Close();
+                                                StreamWriter txtUuid = File.AppendText(path);
+                                                txtUuid.WriteLine(uuidStatus);
+                                                txtUuid.Close();
 
 
                                             }
@@ -660,16 +654,15 @@ namespace BraviLin.BusinessLayer
         {
             try
             {
-                DataTable dtXmlCanceled1 = new DataTable();
-                dtXmlCanceled1 = GetAllCanceledXml(RFC, FIni, FFin);
-                if (dtXmlCanceled1 != null && dtXmlCanceled1.Rows.Count > 0)
+                DataTable dtAllCanceled = GetAllCanceledXml(RFC, FIni, FFin);
+                if (dtAllCanceled != null && dtAllCanceled.Rows.Count > 0)
                 {
-                    foreach (DataRow row in dtXmlCanceled1.Rows)
+                    foreach (DataRow row in dtAllCanceled.Rows)
                     {
                         //Valida si existe el Xml en la base de datos
                         if (!string.IsNullOrEmpty(row["XML"].ToString()))
                         {
-                            string file = String.Format(row["UUID"].ToString() + ".xml");
+                            string file = row["UUID"].ToString() + ".xml";
                             string ruta = string.Empty;
                             switch (row["ORIGEN"] as string)
                             {
@@ -721,14 +714,12 @@ namespace BraviLin.BusinessLayer
 
                             if (!string.IsNullOrEmpty(ruta))
                             {
-                                string hoy = DateTime.Now.ToString("yyyy/MM/dd");
-
                                 string dia = DateTime.Now.ToString("yyyyMMdd");
                                 string path = ruta + @"/" + "ComprobantesCancelados" + dia + ".txt";
                                 string LstRelacionUUidCancelado = row["UUID"].ToString() + "|" +
                                     row["ESTATUS"].ToString();
 
-                                StreamWriter sw = new StreamWriter(Path.Combine(ruta + @"/" + file));
+                                StreamWriter sw = new StreamWriter(ruta + @"/" + file);
                                 sw.Write(row["XML"].ToString());
                                 sw.Close();
                                 StreamWriter txt = File.AppendText(path);
@@ -903,8 +894,7 @@ namespace BraviLin.BusinessLayer
         {
             try
             {
-                DataTable dt = comprobantesDAL.GetAllCanceledXml(RFC, FechaInicial, FechaFinal);
-                return dt;
+                return comprobantesDAL.GetAllCanceledXml(RFC, FechaInicial, FechaFinal);
             }
             catch (System.Exception ex)
             {
