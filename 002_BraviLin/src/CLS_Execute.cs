@@ -171,7 +171,7 @@ namespace BraviLin
                 // nothing but is still reported as success.
                 if (ParameterList != null && ParameterList.Count > 0)
                 {
-                    if (ParameterList[0].ToString() == "0")
+                    if (ParameterList[0] == "0")
                     {
                         // Mode "0": ParameterList[1] is an absolute start date parsed with the
                         // current culture, and the range ends now.
@@ -179,14 +179,14 @@ namespace BraviLin
                         comprobantesBAL.ProcessDistintXml(startDay, DateTime.Now, string.Empty);                        
                     }
                     
-                    if (ParameterList[0].ToString() == "1")
+                    if (ParameterList[0] == "1")
                     {
                         // Mode "1": ParameterList[1] counts whole months back. For example, with a
                         // value of 2 on 15 May the start becomes 15 March, and the next line moves
                         // it to 1 March.
                         DateTime startDay = DateTime.Now.AddMonths(Convert.ToInt32(ParameterList[1]) * -1);                       
-                        DateTime startDay2 = new DateTime(startDay.Year, startDay.Month, 1);
-                        comprobantesBAL.ProcessDistintXml(startDay2, DateTime.Now, string.Empty);
+                        DateTime firstDayOfMonth = new DateTime(startDay.Year, startDay.Month, 1);
+                        comprobantesBAL.ProcessDistintXml(firstDayOfMonth, DateTime.Now, string.Empty);
                     }
                 }
                 else
@@ -222,7 +222,7 @@ namespace BraviLin
                     DataRow dr;
                     for (int c = 1; c <= 10; c++)
                     {
-                        dt.Columns.Add(string.Format("Campo{0}", c.ToString()), typeof(string));
+                        dt.Columns.Add(string.Format("Campo{0}", c), typeof(string));
                     }
                     dr = dt.NewRow();
                     for (int f = 0; f < 10; f++)
@@ -310,15 +310,15 @@ namespace BraviLin
                     // security; otherwise SQL login credentials are embedded.
                     if (!string.IsNullOrEmpty(NASA.PROCNASA.GLOBAL.CONFIG.Username))
                     {
-                        NASA.PROCNASA.GLOBAL.CONFIG.SystemConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}", NASA.PROCNASA.GLOBAL.CONFIG.Server.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Username.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Password.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.DbSystem.ToString().Trim());
-                        NASA.PROCNASA.GLOBAL.CONFIG.PassConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}", NASA.PROCNASA.GLOBAL.CONFIG.Server.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Username.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Password.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.DbPass.ToString().Trim());
-                        NASA.PROCNASA.GLOBAL.CONFIG.EstuderConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}", NASA.PROCNASA.GLOBAL.CONFIG.Server.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Username.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Password.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.DbEstuder.ToString().Trim());
+                        NASA.PROCNASA.GLOBAL.CONFIG.SystemConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}", NASA.PROCNASA.GLOBAL.CONFIG.Server.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Username.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Password.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.DbSystem.Trim());
+                        NASA.PROCNASA.GLOBAL.CONFIG.PassConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}", NASA.PROCNASA.GLOBAL.CONFIG.Server.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Username.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Password.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.DbPass.Trim());
+                        NASA.PROCNASA.GLOBAL.CONFIG.EstuderConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}", NASA.PROCNASA.GLOBAL.CONFIG.Server.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Username.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Password.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.DbEstuder.Trim());
                     }
                     else
                     {
-                        NASA.PROCNASA.GLOBAL.CONFIG.SystemConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", NASA.PROCNASA.GLOBAL.CONFIG.DbSystem.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Server.ToString().Trim());
-                        NASA.PROCNASA.GLOBAL.CONFIG.PassConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", NASA.PROCNASA.GLOBAL.CONFIG.DbPass.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Server.ToString().Trim());
-                        NASA.PROCNASA.GLOBAL.CONFIG.EstuderConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", NASA.PROCNASA.GLOBAL.CONFIG.DbEstuder.ToString().Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Server.ToString().Trim());
+                        NASA.PROCNASA.GLOBAL.CONFIG.SystemConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", NASA.PROCNASA.GLOBAL.CONFIG.DbSystem.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Server.Trim());
+                        NASA.PROCNASA.GLOBAL.CONFIG.PassConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", NASA.PROCNASA.GLOBAL.CONFIG.DbPass.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Server.Trim());
+                        NASA.PROCNASA.GLOBAL.CONFIG.EstuderConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", NASA.PROCNASA.GLOBAL.CONFIG.DbEstuder.Trim(), NASA.PROCNASA.GLOBAL.CONFIG.Server.Trim());
                     }
                     NASA.PROCNASA.GLOBAL.CONFIG.CONN_STRING_SIST = NASA.PROCNASA.GLOBAL.CONFIG.EstuderConnectionString;
                     NASA.PROCNASA.GLOBAL.CONFIG.CONN_STRING_PASS = NASA.PROCNASA.GLOBAL.CONFIG.PassConnectionString;

@@ -792,26 +792,26 @@ namespace BraviLin.BusinessLayer
                 if (!string.IsNullOrEmpty(CONFIG.Username))
                 {
                     CONFIG.SystemConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}",
-                                                 CONFIG.Server.ToString().Trim(),
-                                                 CONFIG.Username.ToString().Trim(),
-                                                 CONFIG.Password.ToString().Trim(),
-                                                 CONFIG.DbSystem.ToString().Trim());
+                                                 CONFIG.Server.Trim(),
+                                                 CONFIG.Username.Trim(),
+                                                 CONFIG.Password.Trim(),
+                                                 CONFIG.DbSystem.Trim());
                     CONFIG.PassConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}",
-                                                 CONFIG.Server.ToString().Trim(),
-                                                 CONFIG.Username.ToString().Trim(),
-                                                 CONFIG.Password.ToString().Trim(),
-                                                 CONFIG.DbPass.ToString().Trim());
+                                                 CONFIG.Server.Trim(),
+                                                 CONFIG.Username.Trim(),
+                                                 CONFIG.Password.Trim(),
+                                                 CONFIG.DbPass.Trim());
                     CONFIG.EstuderConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}",
-                                                 CONFIG.Server.ToString().Trim(),
-                                                 CONFIG.Username.ToString().Trim(),
-                                                 CONFIG.Password.ToString().Trim(),
-                                                 CONFIG.DbEstuder.ToString().Trim());
+                                                 CONFIG.Server.Trim(),
+                                                 CONFIG.Username.Trim(),
+                                                 CONFIG.Password.Trim(),
+                                                 CONFIG.DbEstuder.Trim());
                 }
                 else
                 {
-                    CONFIG.SystemConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", CONFIG.DbSystem.ToString().Trim(), CONFIG.Server.ToString().Trim());
-                    CONFIG.PassConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", CONFIG.DbPass.ToString().Trim(), CONFIG.Server.ToString().Trim());
-                    CONFIG.EstuderConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", CONFIG.DbEstuder.ToString().Trim(), CONFIG.Server.ToString().Trim());
+                    CONFIG.SystemConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", CONFIG.DbSystem.Trim(), CONFIG.Server.Trim());
+                    CONFIG.PassConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", CONFIG.DbPass.Trim(), CONFIG.Server.Trim());
+                    CONFIG.EstuderConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", CONFIG.DbEstuder.Trim(), CONFIG.Server.Trim());
                 }
 
 
